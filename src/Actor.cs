@@ -119,7 +119,7 @@ public class Actor : MonoBehaviour {
             }
             else if(np == null)
             {
-                path.movingTowards = RoomManager.instance.GetRandomRemoveRoomOnFloor();
+                path.movingTowards = RoomManager.instance.GetRandomRemoveRoomOnFloor(path.lastLocation.floor);
                 this.navMeshAgent.SetDestination(path.movingTowards.transform.position);
             }
         }

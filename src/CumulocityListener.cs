@@ -14,18 +14,20 @@ using System;
 
 public class CumulocityListener : MonoBehaviour {
 
+    public string url = "https://iot-platform.example/cep/notifications";
     protected UnityWebRequest request;
     protected string auth;
     protected Action<string> callback;
 
     // Use this for initialization
     void Start () {
-        // Start only turns off per-frame updates and builds the Authorization header: "Basic "
-        // followed by the base64 of the user:password bytes in ISO-8859-1.
+        // Start turns off per-frame updates, builds the Authorization header ("Basic " followed by
+        // the base64 of the user:password bytes in ISO-8859-1) and starts the exchange.
         enabled = false;
         this.auth = "YOUR_USERNAME:YOUR_PASSWORD";
         this.auth = System.Convert.ToBase64String(System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(this.auth));
         this.auth = "Basic " + this.auth;
+        StepZero();
     }
 
     #region "grib"
@@ -85,7 +87,7 @@ public class CumulocityListener : MonoBehaviour {
     /// </summary>
     protected void StepZero()
     {
-        SendRequest("https://iot-platform.example/cep/notifications", new InitialData());
+        SendRequest(url, new InitialData());
 
         // Assigning after the send still works, because the coroutine reaches the callback only
         // after the request has finished, and that is after this line runs.
@@ -102,7 +104,7 @@ public class CumulocityListener : MonoBehaviour {
 
         SubscribeData subscriptionData = new SubscribeData();
         subscriptionData.clientId = clientId;
-        SendRequest("https://iot-platform.example/cep/notifications", subscriptionData);
+        SendRequest(url, subscriptionData);
         callback = StepTwo;
     }
     /// <summary>
@@ -113,7 +115,7 @@ public class CumulocityListener : MonoBehaviour {
     {
         LongPollData longData = new LongPollData();
         longData.clientId = clientId;
-        SendRequest("https://iot-platform.example/cep/notifications", longData);
+        SendRequest(url, longData);
 
         callback = StepThree;
     }

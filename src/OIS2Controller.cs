@@ -3,7 +3,6 @@
  * whose location address contains "Harbor Street 5".
  */
 using Assets.Scripts;
-using Assets.Scripts.Timetable_and_course_opening;
 using UnityEngine;
 using UnityEngine.Networking;
 

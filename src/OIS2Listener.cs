@@ -177,7 +177,7 @@ public class OIS2Listener : MonoBehaviour
     private List<Subject> eventsInBuilding;
     private string timetablepath = Application.streamingAssetsPath + "/timetable_new2.json";
     public AcademicYearData academicYear;
-    private string URL = "https://timetable.example/";
+    public string URL = "https://timetable.example/";
     private string address;
 
     /// <summary>

@@ -249,12 +249,12 @@ public class RoomManager : MonoBehaviour
 
     public ActorPath GiveEducatorPosition(Destination A, Destination B, Actor actor)
     {
-        Room roomWithTeacher = B.GetComponent<Room>();
+        Room roomWithTeacher = B.GetComponentInParent<Room>();
 
-        if (roomWithTeacher != null && roomWithTeacher.isEducatorComing())
+        if (roomWithTeacher != null && roomWithTeacher.educatorSeat != null && !roomWithTeacher.isEducatorComing())
         {
             roomWithTeacher.educatorSeat.educator = actor;
-            return A.getPathToB(B);
+            return A.getPathToB(roomWithTeacher.educatorSeat);
         }
 
         return A.getPathToB(getRandomDespawn());

@@ -23,9 +23,10 @@ public class ScheduleChecking : MonoBehaviour
     void Start()
     {
         RST = new SubjectType(); 
-        // The map is built once, for the weekday at Start. If the file is missing the map is
-        // empty, and nothing ever spawns.
-        roomToDate = RST.FileReader(Application.dataPath + @"\data\timetable.json");
+        // The map is built once, for the weekday at Start, from Assets/data/timetable.json (forward
+        // slashes work here and under Windows). If the file is missing the map is empty, and nothing
+        // ever spawns.
+        roomToDate = RST.FileReader(Application.dataPath + "/data/timetable.json");
         initSpawns();
         StartCoroutine("CheckEveryMinute");
     }
@@ -80,6 +81,7 @@ public class ScheduleChecking : MonoBehaviour
         // component.
         ActorPath p = RoomManager.instance.GiveEducatorPosition(returnRandomSpawnPoint(), GameObject.Find(roomname).GetComponent<Room>().roomWayPoint, a);
         a.GetComponent<Actor>().setPath(p);
+        a.goToNextDestination();
     }
 
     public Destination returnRandomSpawnPoint()

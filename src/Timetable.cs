@@ -36,7 +36,7 @@ public class RoomData
         {
             foreach (string str in times)
             {
-                if (s.start == str)
+                if (s.start == str && str == startTime)
                 {
                     return s;
                 }

@@ -335,7 +335,7 @@ public class WeatherLoad : MonoBehaviour
         ParticleSystem.EmissionModule emission = pSystem.emission;
         if (target - emission.rateOverTime.constant < 0)
             rate = -rate;
-        while (Mathf.Abs(target - emission.rateOverTime.constant) - rate > 0)
+        while (Mathf.Abs(target - emission.rateOverTime.constant) - Mathf.Abs(rate) > 0)
         {
             emission.rateOverTime = new ParticleSystem.MinMaxCurve(emission.rateOverTime.constant + rate);
             yield return new WaitForSeconds(1);

@@ -11,9 +11,11 @@ namespace Assets.Scripts.Weather
 
         public Image img;
 
+        public string url = "http://openweathermap.org/img/w/";
+
 		public IEnumerator updateIcon(string icon)
         {
-            string url = "http://openweathermap.org/img/w/" + icon + ".png";
+            string url = this.url + icon + ".png";
 
             using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(url))
             {
