@@ -33,8 +33,7 @@ namespace Servers
                 foreach (TcpClient c in clients)
                 {
                     // A reset, so that the clients see the server go
-                    c.Client.LingerState = new LingerOption(true, 0);
-                    c.Close();
+                    c.Client.Close(0);
                 }
                 clients.Clear();
             }

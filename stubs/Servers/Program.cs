@@ -30,6 +30,7 @@ namespace Servers
                     data.Start(port = port > 0 ? port : 2020);
                     typed = data.Send;
                     Console.CancelKeyPress += (s, e) => data.Stop();
+                    AppDomain.CurrentDomain.ProcessExit += (s, e) => data.Stop();
                     banner = "Data server at 127.0.0.1:" + port + ": each line typed goes to every client";
                     break;
                 case "iot":

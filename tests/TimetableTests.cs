@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Threading;
+using Servers;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class TimetableTests
+{
+    static readonly string BoardFile = Application.streamingAssetsPath + "/timetable_new.json";
+    static readonly string SavedFile = Application.streamingAssetsPath + "/timetable_new2.json";
+
+    [Fact]
+    public void TheBoardShowsTheLessonsNowRunningInBothLanguagesByTurnsOrTheNoLessonsLine()
+    {
+        string shipped = File.ReadAllText(BoardFile);
+        try
+        {
+            // Not across the start of a slot while the board runs
+            while (Slot(DateTime.Now) != Slot(DateTime.Now.AddSeconds(15)))
+            {
+                Thread.Sleep(500);
+            }
+            string now = Slot(DateTime.Now);
+            string later = now == "18:15 UTC+2" ? "08:15 UTC+2" : "18:15 UTC+2";
+            Subject laterLesson = Lesson("1004", later, "Matemaatika", "Mathematics");
+            WriteBoard(Lesson("1037", now, "Hajusarvutussüsteemide põhimõtted ja rakendused", "Principles of Distributed Computing Systems"),
+                Lesson("1024", now, "Tarkvaratehnika ja projektitöö teine osa", "Software Engineering and Project Work II"), laterLesson);
+            TestScene.Load();
+            LoadTimetable board = Object.FindObjectOfType<LoadTimetable>();
+            // The timetable has no weekend days
+            if (DateTime.Now.DayOfWeek != DayOfWeek.Saturday && DateTime.Now.DayOfWeek != DayOfWeek.Sunday)
+            {
+                TestScene.Run(1.5f);
+                Assert.Equal("1037\n1024\n", board.ruums.text);
+                Assert.Equal("Principles of Distributed Computing Syst...\nSoftware Engineering and Project Work II\n", board.subjects.text);
+                TestScene.Run(10);
+                Assert.Equal("Hajusarvutussüsteemide põhimõtted ja rak...\nTarkvaratehnika ja projektitöö teine osa\n", board.subjects.text);
+            }
+
+            WriteBoard(laterLesson);
+            TestScene.Load();
+            board = Object.FindObjectOfType<LoadTimetable>();
+            TestScene.Run(1.5f);
+            Assert.Equal(("", "Hetkel Delta õppehoones ei toimu tunde"), (board.ruums.text, board.noSubjects.text));
+            TestScene.Run(10);
+            Assert.Equal("There are no ongoing subjects in the Delta building", board.noSubjects.text);
+        }
+        finally
+        {
+            File.WriteAllText(BoardFile, shipped);
+        }
+    }
+
+    [Fact]
+    public void GetSubjectAtGivesOnlyTheSubjectOfTheSlotAskedFor()
+    {
+        RoomData room = new RoomData("1037");
+        room.subjects.Add(Lesson("1037", "08:15 UTC+2", "Programmeerimine", "Programming"));
+        room.subjects.Add(Lesson("1037", "12:15 UTC+2", "Algoritmid", "Algorithms"));
+
+        Assert.Equal("Algorithms", room.getSubjectAt("12:15 UTC+2").en);
+        Assert.Null(room.getSubjectAt("10:15 UTC+2"));
+    }
+
+    [Fact]
+    public void TheDownloadPagesThroughAllTimetablesAndSavesTheLessonsAtTheAddressWithTheirStudents()
+    {
+        // 150 timetables: two at the building (one on the second page), one without an address
+        string data = Path.Combine(Path.GetTempPath(), "timetables-" + Guid.NewGuid() + ".json");
+        File.WriteAllText(data, JsonSerializer.Serialize(new
+        {
+            year = "2026/2027",
+            timetables = Enumerable.Range(1, 150).Select(i => new
+            {
+                uuid = "t" + i,
+                course_events = new[]
+                {
+                    new
+                    {
+                        info = new { title = new { et = "Kursus " + i, en = "Course " + i }, course_version_uuid = "c" + i },
+                        events = new[]
+                        {
+                            new
+                            {
+                                time = new { weekday = new { code = i == 5 ? "2" : i == 130 ? "4" : "1" }, begin_time = "10:15 UTC+2" },
+                                location = new { address = i == 5 || i == 130 ? "Harbor Street 5" : i == 60 ? null : "Elm Road 1" },
+                                event_type = new { code = "lecture" }
+                            }
+                        }
+                    }
+                }
+            }),
+            registrations = new Dictionary<string, object>
+            {
+                ["c1"] = new[] { new { uuid = "g0", title = "A", max_size = 20, current_size = 9 } },
+                ["c5"] = new[] { new { uuid = "g1", title = "A", max_size = 30, current_size = 12 } },
+                ["c130"] = new[] { new { uuid = "g2", title = "B", max_size = 40, current_size = 31 } }
+            }
+        }));
+        TimetableServer api = new TimetableServer(data);
+        int port = TestScene.FreePort();
+        api.Start(port);
+        File.Delete(SavedFile);
+        using (ConsoleLog log = new ConsoleLog())
+        {
+            try
+            {
+                TestScene.Load(() => Object.FindObjectOfType<OIS2Listener>().URL = "http://127.0.0.1:" + port + "/");
+                Assert.True(Served.Run(() => File.Exists(SavedFile), 300));
+
+                // Pages at 1, 101 and the empty one at 201
+                Assert.Equal(3, log.Lines("POST /api/timetable"));
+                TimetableJson saved = JsonUtility.FromJson<TimetableJson>(File.ReadAllText(SavedFile));
+                Assert.Empty(saved.Monday.Rooms);
+                Subject tuesday = Assert.Single(Assert.Single(saved.Tuesday.Rooms).subjects);
+                Subject thursday = Assert.Single(Assert.Single(saved.Thursday.Rooms).subjects);
+                Assert.Equal(("Course 5", "Harbor Street 5", 12), (tuesday.en, tuesday.room, tuesday.students));
+                Assert.Equal(("Course 130", "Harbor Street 5", 31), (thursday.en, thursday.room, thursday.students));
+            }
+            finally
+            {
+                api.Stop();
+                File.Delete(SavedFile);
+                File.Delete(data);
+            }
+        }
+    }
+
+    [Fact]
+    public void WithTheTimetableApiDownTheDownloadLogsTheErrorAndWritesNothing()
+    {
+        File.Delete(SavedFile);
+        using (ConsoleLog log = new ConsoleLog())
+        {
+            TestScene.Load(() => Object.FindObjectOfType<OIS2Listener>().URL = "http://127.0.0.1:" + TestScene.FreePort() + "/");
+            Assert.True(Served.Run(() => log.Lines("Couldnt get academic year info") > 0, 300));
+            Assert.False(File.Exists(SavedFile));
+        }
+    }
+
+    // The slot LoadTimetable takes as running (to the second): the one begun less than two hours ago, otherwise 18:15
+    static string Slot(DateTime time)
+    {
+        TimeSpan now = new TimeSpan(time.Hour, time.Minute, time.Second);
+        for (int hour = 8; hour < 18; hour += 2)
+        {
+            if (now > new TimeSpan(hour, 15, 0) && now < new TimeSpan(hour + 2, 15, 0))
+            {
+                return hour.ToString("00") + ":15 UTC+2";
+            }
+        }
+        return "18:15 UTC+2";
+    }
+
+    static Subject Lesson(string room, string start, string et, string en)
+    {
+        return new Subject { room = room, start = start, et = et, en = en, weekday = (int)DateTime.Now.DayOfWeek };
+    }
+
+    // Today's lessons as the board's file
+    static void WriteBoard(params Subject[] lessons)
+    {
+        TimetableJson timetable = new TimetableJson();
+        foreach (Subject lesson in lessons)
+        {
+            timetable.getDayByNumber(lesson.weekday)?.getRoom(lesson.room).subjects.Add(lesson);
+        }
+        File.WriteAllText(BoardFile, JsonUtility.ToJson(timetable));
+    }
+}
