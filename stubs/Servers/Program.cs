@@ -1,12 +1,16 @@
 // Stand-ins for the outside servers: data server, IoT notification endpoint, timetable API, weather icons.
 // Usage: data [port=2020] | iot [port=8081] | timetable [port=8082] FILE | icons [port=8083]
 using System;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace Servers
 {
     public static class Program
     {
+        static PosixSignalRegistration[] stopped;
+
         public static int Main(string[] args)
         {
             string kind = args.Length > 0 ? args[0] : "";
@@ -29,8 +33,8 @@ namespace Servers
                     var data = new DataServer();
                     data.Start(port = port > 0 ? port : 2020);
                     typed = data.Send;
-                    Console.CancelKeyPress += (s, e) => data.Stop();
-                    AppDomain.CurrentDomain.ProcessExit += (s, e) => data.Stop();
+                    // Ctrl+C or a kill resets the connections, so that the clients see the server go
+                    stopped = new[] { PosixSignal.SIGINT, PosixSignal.SIGTERM }.Select(sig => PosixSignalRegistration.Create(sig, c => data.Stop())).ToArray();
                     banner = "Data server at 127.0.0.1:" + port + ": each line typed goes to every client";
                     break;
                 case "iot":
