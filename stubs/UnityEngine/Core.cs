@@ -15,14 +15,11 @@ namespace UnityEngine
 
         public static float time { get { return (float)t; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)realtime; } }
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             t += deltaTime;
             realtime += dt;
@@ -32,7 +29,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             t = realtime = 0;
-            deltaTime = unscaledDeltaTime = 0;
+            deltaTime = 0;
             timeScale = 1;
             frameCount = 0;
         }
@@ -41,7 +38,6 @@ namespace UnityEngine
     public enum KeyCode
     {
         None, Space, Return, Escape, LeftShift, LeftControl, RightControl,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
     }
