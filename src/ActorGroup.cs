@@ -131,7 +131,7 @@ public class ActorGroup : Actor{
         if (actors.Count == 1) //If after this the group is reduced to one, make this actor head to his destination and than fully remove the group
         {
             Actor a = actors[0];
-            removeActor(a, true, false);
+            removeActor(a, false, false);
             a.startDeterminePath();
             return;
         }

@@ -48,12 +48,11 @@ public class DoorOpen : MonoBehaviour
 
     IEnumerator tryToCloseTheDoor()
     {
-        // Each pass sleeps for the time elapsed since the latest request, so the checks space out
-        // until openTime has passed. For example, a request at t=10 refreshed at t=12 keeps the
-        // door open until at least t=15.
+        // Each pass sleeps for the time that remains of openTime since the latest request. For
+        // example, a request at t=10 refreshed at t=12 keeps the door open until t=15.
         while (Time.time - currentOpenTime < openTime)
         {
-            yield return new WaitForSeconds(Time.time - currentOpenTime);
+            yield return new WaitForSeconds(openTime - (Time.time - currentOpenTime));
         }
 
         closeTheDoor();

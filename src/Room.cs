@@ -52,9 +52,8 @@ public class Room : MonoBehaviour
         if (seat != null)
         {
             seat.bookSeatForActor(a);
+            takenSeats.Add(seat);
         }
-
-        takenSeats.Add(seat);
 
         return seat;
     }

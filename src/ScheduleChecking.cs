@@ -66,8 +66,9 @@ public class ScheduleChecking : MonoBehaviour
                     }
                 }
             }
-            // The 60-second wait matches the minute granularity of the comparison.
-            yield return new WaitForSeconds(60);
+            // Waits in real time until the next minute of the clock, so that no minute is skipped
+            // or checked twice, whatever the time scale.
+            yield return new WaitForSecondsRealtime(60 - DateTime.Now.Second);
         }
     }
 
@@ -79,7 +80,7 @@ public class ScheduleChecking : MonoBehaviour
         Actor a = Instantiate(educator, spawnPoint.transform.position, Quaternion.identity);
         // GameObject.Find needs a scene object named exactly like the room key, carrying a Room
         // component.
-        ActorPath p = RoomManager.instance.GiveEducatorPosition(returnRandomSpawnPoint(), GameObject.Find(roomname).GetComponent<Room>().roomWayPoint, a);
+        ActorPath p = RoomManager.instance.GiveEducatorPosition(spawnPoint, GameObject.Find(roomname).GetComponent<Room>().roomWayPoint, a);
         a.GetComponent<Actor>().setPath(p);
         a.goToNextDestination();
     }

@@ -56,6 +56,13 @@ public class CrowdTests
         Assert.Equal(24, room.freeSeats.Count);
         Assert.True(TestScene.RunUntil(() => !sitting.gameObject.activeSelf && !walking.gameObject.activeSelf, 60));
         Assert.Equal(2, ActorPool.instance.actors.Count(a => a == sitting || a == walking));
+
+        // A full room books no seat and counts no one more
+        for (int i = 0; i <= 24; i++)
+        {
+            Assert.Equal(i < 24, room.setSeatForActor(walking) != null);
+        }
+        Assert.Equal((24, 24), (room.actorsInRoom(), room.numberOfActorsMovingToTheirSeats()));
     }
 
     [Fact]
@@ -77,6 +84,35 @@ public class CrowdTests
         Assert.All(members, a => Assert.True(a.navMeshAgent.enabled && a.transform.parent == ActorPool.instance.actorParent));
         Assert.Equal(2, members.Count);
         Assert.Contains(group, ActorPool.instance.groups);
+
+        // Two members bound for different points: the one left alone heads on once
+        Spawnpoint spawn = Find<Spawnpoint>("Spawnpoint North");
+        Arrivals point = new GameObject("Point").AddComponent<Arrivals>();
+        point.transform.position = spawn.transform.position + new Vector3(0, 0, -6);
+        point.floor = spawn.floor;
+        Actor staying = spawn.spawnActor(), leaving = spawn.spawnActor();
+        staying.setPath(new ActorPath(spawn));
+        staying.getPath().addWaypointToPath(point);
+        leaving.setPath(spawn.getPathToB(room.setSeatForActor(leaving)));
+        group = ActorPool.instance.instantiateGroup(spawn.transform.position, Quaternion.identity);
+        group.addActor(staying);
+        group.addActor(leaving);
+        group.goToNextDestination();
+        Assert.Contains(group, ActorPool.instance.groups);
+        Assert.True(TestScene.RunUntil(() => point.arrivals > 0, 30));
+        TestScene.Run(2);
+        Assert.Equal(1, point.arrivals);
+    }
+
+    // A point that counts the actors that reach it
+    class Arrivals : Destination
+    {
+        public int arrivals;
+
+        public override void onReached(Actor actor)
+        {
+            arrivals++;
+        }
     }
 
     [Fact]

@@ -58,6 +58,23 @@ public class ScheduleTests
     }
 
     [Fact]
+    public void AnEducatorSetsOffFromTheSpawnPointWhereHeAppears()
+    {
+        TestScene.Load();
+        ScheduleChecking schedule = Object.FindObjectOfType<ScheduleChecking>();
+        foreach (Spawnpoint spawn in Object.FindObjectsOfType<Spawnpoint>())
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                Actor[] before = Object.FindObjectsOfType<Actor>();
+                schedule.SpawnEducator("2029", spawn);
+                Actor educator = Object.FindObjectsOfType<Actor>().Except(before).Single();
+                Assert.Equal((spawn.transform.position, spawn), (educator.transform.position, educator.getPath().lastLocation));
+            }
+        }
+    }
+
+    [Fact]
     public void SubjectTypeReadsTodaysRoomsWithTheFirstTokenOfEachStartAndNothingWithoutAFile()
     {
         DayOfWeek today = DateTime.Now.DayOfWeek;
