@@ -57,9 +57,12 @@ public class AsyncClient : MonoBehaviour
 
     void Update()
     {
-        while (ExecuteOnMainThread.Count > 0)
+        lock (ExecuteOnMainThread)
         {
-            ExecuteOnMainThread.Dequeue()();
+            while (ExecuteOnMainThread.Count > 0)
+            {
+                ExecuteOnMainThread.Dequeue()();
+            }
         }
     }
 
@@ -160,18 +163,28 @@ public class AsyncClient : MonoBehaviour
 
                 if (content.IndexOf("<EOF>", StringComparison.Ordinal) > -1)
                 {
-                    content = content.Replace("<EOF>", string.Empty);
-                    Debug.LogFormat("Response received : {0}", content);
+                    //Each complete message is handled; what follows the last <EOF> waits for the next read.
+                    string[] messages = content.Split(new[] { "<EOF>" }, StringSplitOptions.None);
+                    stateObject.sb.Clear().Append(messages[messages.Length - 1]);
+                    for (int i = 0; i < messages.Length - 1; i++)
+                    {
+                        content = messages[i];
+                        Debug.LogFormat("Response received : {0}", content);
 
-                    //Do something with the data object here and use the MainThread to execute the contents.
-                    ProcessContent(content);
-                    Receive(client);
+                        //Do something with the data object here and use the MainThread to execute the contents.
+                        ProcessContent(content);
+                    }
+                    client.BeginReceive(stateObject.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), stateObject);
 
                 }
                 else
                 {
                     client.BeginReceive(stateObject.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), stateObject);
                 }
+            }
+            else
+            {
+                HandleException(new Exception("Connection closed by the server"));
             }
 
         }
@@ -187,10 +200,13 @@ public class AsyncClient : MonoBehaviour
         var category = N["name"].Value;
         var message = N["state"].ToString();
 
-        ExecuteOnMainThread.Enqueue(() =>
+        lock (ExecuteOnMainThread)
         {
-            this.Subject.Notify(category, message);
-        });
+            ExecuteOnMainThread.Enqueue(() =>
+            {
+                this.Subject.Notify(category, message);
+            });
+        }
     }
 
     private void ReleaseSocket(Socket socket)
@@ -203,6 +219,7 @@ public class AsyncClient : MonoBehaviour
         catch (Exception e)
         {
             Debug.Log(e.Message);
+            socket.Close();
         }
     }
 
@@ -211,10 +228,13 @@ public class AsyncClient : MonoBehaviour
         Debug.LogWarning(e.Message);
         ReleaseSocket(clientSocket);
 
-        ExecuteOnMainThread.Enqueue(() =>
+        lock (ExecuteOnMainThread)
         {
-            StartCoroutine(Reconnect(5f));
-        });
+            ExecuteOnMainThread.Enqueue(() =>
+            {
+                StartCoroutine(Reconnect(5f));
+            });
+        }
     }
 
     private IEnumerator Reconnect(float seconds)

@@ -145,6 +145,7 @@ public class CumulocityListener : MonoBehaviour {
         // JsonUtility serialises the public fields of these nested classes. Replacing the upload
         // handler sends the JSON as raw UTF-8 instead of form-encoding it.
         string dataJSON = JsonUtility.ToJson(dataObject);
+        this.request?.Dispose();
         this.request = UnityWebRequest.Post(url, string.Empty);
         this.request.uploadHandler = new UploadHandlerRaw(GetBytes(dataJSON));
         request.uploadHandler.contentType = "application/json";
@@ -230,12 +231,17 @@ public class CumulocityListener : MonoBehaviour {
     #region "Response"
     public void ReturnCumulocity(string data)
     {
-        // Keeps the text before the first },{ separator, drops its first character and adds a
-        // closing brace, then reads the result as PostManData.
+        // Keeps the text before the first },{ separator, gives it back the closing brace that the
+        // separator took, then reads the result as PostManData. A reply that starts with no
+        // notification, only the connect reply of a long poll that timed out, hands nothing on.
         var dataLength = data.Split(new[] { "},{" }, StringSplitOptions.None);
 
-        string firstDataset = dataLength[0].Substring(1) + "}";
+        string firstDataset = dataLength.Length > 1 ? dataLength[0] + "}" : dataLength[0];
         PostManData dataset = JsonUtility.FromJson<PostManData>(firstDataset);
+        if (dataset.channel.StartsWith("/meta/"))
+        {
+            return;
+        }
 
         string temp = dataset.data.room;
         // Int32.Parse throws on an empty or non-numeric count; the exception goes to the catch in

@@ -175,7 +175,7 @@ public class OIS2Listener : MonoBehaviour
     /// every updateCoursesInBuilding call.
     /// </summary>
     private List<Subject> eventsInBuilding;
-    private string timetablepath = Application.streamingAssetsPath + "/timetable_new2.json";
+    private string timetablepath;
     public AcademicYearData academicYear;
     public string URL = "https://timetable.example/";
     private string address;
@@ -187,6 +187,7 @@ public class OIS2Listener : MonoBehaviour
     public void updateCoursesInBuilding(String address)
     {
         eventsInBuilding = new List<Subject>();
+        timetablepath = Application.streamingAssetsPath + "/timetable_new2.json";
         this.address = address;
         StartCoroutine(updateAcademicYearInfo());
 
@@ -220,16 +221,16 @@ public class OIS2Listener : MonoBehaviour
        while (true)
         {
             YearData body = SetTimetablePostRequestBody(courseGettingIndex, batchSize);
-            UnityWebRequest request = SetRequestSettings(body);
-            // The index advances before the request is sent, so a failed batch is skipped and the
-            // next loop pass asks for the following batch.
+            using UnityWebRequest request = SetRequestSettings(body);
             courseGettingIndex += batchSize;
 
             yield return request.SendWebRequest();
 
+            // On a network error the chain stops here, and no file is written.
             if (request.isNetworkError)
             {
                 Debug.Log("Error near getting courses: " + request.error);
+                yield break;
             }
             else
             {
@@ -291,12 +292,13 @@ public class OIS2Listener : MonoBehaviour
                     // Responses that parse to null are skipped, so that event is not saved.
                     if (courseGroups != null)
                     {
-                        // One Add per returned group; a course with no groups adds nothing to the
-                        // saved timetable.
+                        // One Add per returned group, each a copy of the event with that group's size;
+                        // a course with no groups adds nothing to the saved timetable.
                         foreach (CourseGroup group in courseGroups.groups)
                         {
-                            sub.students = group.current_size;
-                            timetable.Add(sub);
+                            Subject groupSubject = JsonUtility.FromJson<Subject>(JsonUtility.ToJson(sub));
+                            groupSubject.students = group.current_size;
+                            timetable.Add(groupSubject);
                         }
                     }
                 }

@@ -31,7 +31,7 @@ public class CumulocityTests
     }
 
     [Fact]
-    public void AReplyGivesItsRoomCountToTheSceneAndAnUnreadableOneRestartsTheHandshake()
+    public void AReplyGivesItsRoomCountToTheSceneOneWithoutNotificationNothingAndAnUnreadableOneRestartsTheHandshake()
     {
         IotServer iot = new IotServer();
         string url = Start(iot);
@@ -40,10 +40,13 @@ public class CumulocityTests
             try
             {
                 TestScene.Load(() => GameObject.Find("Passivescripts").GetComponent<CumulocityListener>().url = url);
-                // A connect reply as GiveItSomeTime hands it on: the stand-in's body without its brackets
-                Object.FindObjectOfType<CumulocityListener>().ReturnCumulocity(
-                    "\n{\"id\":\"7\",\"channel\":\"/Liikumine/1024\",\"data\":{\"room\":\"1024\",\"count\":\"5\"}},{\"id\":\"3\",\"channel\":\"/meta/connect\",\"successful\":true}\n");
+                // A connect reply as GiveItSomeTime hands it on: the server's body without its brackets
+                CumulocityListener listener = Object.FindObjectOfType<CumulocityListener>();
+                listener.ReturnCumulocity(
+                    "{\"id\":\"7\",\"channel\":\"/Liikumine/1024\",\"data\":{\"room\":\"1024\",\"count\":\"5\"}},{\"id\":\"3\",\"channel\":\"/meta/connect\",\"successful\":true}");
                 Assert.True(TestScene.RunUntil(() => TestScene.Room("1024").actorsInRoom() == 5, 60));
+                // A long poll that timed out: the connect reply alone
+                listener.ReturnCumulocity("{\"id\":\"3\",\"channel\":\"/meta/connect\",\"successful\":true}");
 
                 iot.Publish("1037", "twelve");
                 Assert.True(Served.Run(() => log.Lines("/meta/handshake") == 2, 300));

@@ -74,7 +74,7 @@ public class DataClientTests
     }
 
     [Fact]
-    public void AMessageArrivingInTwoReadsIsHandledOnceComplete()
+    public void EveryMessageReadIsHandledOnceCompleteAndTheClientReconnectsWhenTheServerCloses()
     {
         int port = TestScene.FreePort();
         TcpListener listener = new TcpListener(IPAddress.Loopback, port);
@@ -93,6 +93,38 @@ public class DataClientTests
 
             Write(stream, "\"timeId\":\"a\",\"time\":\"08*00*00\"}}<EOF>");
             Assert.True(TestScene.RunUntil(() => clock.GetTimeScale() == 2, 5, realTime: true));
+
+            // Two messages in one read, then one with the start of the next
+            WeatherLoad load = Object.FindObjectOfType<WeatherLoad>();
+            Write(stream, "{\"name\":\"weather\",\"state\":{\"id\":500,\"temp\":4,\"clouds\":20}}<EOF>{\"name\":\"time\",\"state\":{\"timeScale\":1,\"timeId\":\"b\",\"time\":\"09*00*00\"}}<EOF>");
+            Assert.True(TestScene.RunUntil(() => load.TestTemp == 4 && clock.GetTimeScale() == 1, 5, realTime: true));
+            Write(stream, "{\"name\":\"time\",\"state\":{\"timeScale\":2,\"timeId\":\"c\",\"time\":\"10*00*00\"}}<EOF>{\"name\":\"weather\",\"state\":{\"id\":500,");
+            TestScene.RunUntil(() => false, 0.5f, realTime: true);
+            Write(stream, "\"temp\":8,\"clouds\":20}}<EOF>");
+            Assert.True(TestScene.RunUntil(() => load.TestTemp == 8 && clock.GetTimeScale() == 2, 5, realTime: true));
+
+            // Messages handed on by a socket thread while the frames run arrive each once
+            Recorder probe = new Recorder();
+            AsyncClient client = Object.FindObjectOfType<AsyncClient>();
+            client.Subject.Attach("probe", probe);
+            Thread socketThread = new Thread(() =>
+            {
+                for (int i = 0; i < 20000; i++)
+                {
+                    client.ProcessContent("{\"name\":\"probe\",\"state\":{}}");
+                }
+            });
+            socketThread.Start();
+            while (socketThread.IsAlive)
+            {
+                EngineHost.RunFrame(0.001f);
+            }
+            EngineHost.RunFrame(0.001f);
+            Assert.Equal(20000, probe.messages.Count);
+
+            // The server closes the connection: the client connects again 5 s later
+            stream.Close();
+            Assert.True(RunUntilQuickly(() => listener.Pending()));
         }
         finally
         {

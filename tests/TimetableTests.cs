@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text.Json;
 using System.Threading;
 using Servers;
@@ -98,7 +99,7 @@ public class TimetableTests
             registrations = new Dictionary<string, object>
             {
                 ["c1"] = new[] { new { uuid = "g0", title = "A", max_size = 20, current_size = 9 } },
-                ["c5"] = new[] { new { uuid = "g1", title = "A", max_size = 30, current_size = 12 } },
+                ["c5"] = new[] { new { uuid = "g1", title = "A", max_size = 30, current_size = 12 }, new { uuid = "g3", title = "C", max_size = 30, current_size = 5 } },
                 ["c130"] = new[] { new { uuid = "g2", title = "B", max_size = 40, current_size = 31 } }
             }
         }));
@@ -117,9 +118,10 @@ public class TimetableTests
                 Assert.Equal(3, log.Lines("POST /api/timetable"));
                 TimetableJson saved = JsonUtility.FromJson<TimetableJson>(File.ReadAllText(SavedFile));
                 Assert.Empty(saved.Monday.Rooms);
-                Subject tuesday = Assert.Single(Assert.Single(saved.Tuesday.Rooms).subjects);
+                // The lesson of two groups once for each, with its size
+                List<Subject> tuesday = Assert.Single(saved.Tuesday.Rooms).subjects;
                 Subject thursday = Assert.Single(Assert.Single(saved.Thursday.Rooms).subjects);
-                Assert.Equal(("Course 5", "Harbor Street 5", 12), (tuesday.en, tuesday.room, tuesday.students));
+                Assert.Equal(new[] { ("Course 5", "Harbor Street 5", 12), ("Course 5", "Harbor Street 5", 5) }, tuesday.Select(s => (s.en, s.room, s.students)));
                 Assert.Equal(("Course 130", "Harbor Street 5", 31), (thursday.en, thursday.room, thursday.students));
             }
             finally
@@ -140,6 +142,43 @@ public class TimetableTests
             TestScene.Load(() => Object.FindObjectOfType<OIS2Listener>().URL = "http://127.0.0.1:" + TestScene.FreePort() + "/");
             Assert.True(Served.Run(() => log.Lines("Couldnt get academic year info") > 0, 300));
             Assert.False(File.Exists(SavedFile));
+        }
+
+        // Down after the academic year: the paging stops at the first page
+        string data = Path.GetTempFileName();
+        File.WriteAllText(data, "{\"year\":\"2026/2027\"}");
+        TimetableServer api = new DownAfterTheYear(data);
+        int port = TestScene.FreePort();
+        api.Start(port);
+        using (ConsoleLog log = new ConsoleLog())
+        {
+            try
+            {
+                TestScene.Load(() => Object.FindObjectOfType<OIS2Listener>().URL = "http://127.0.0.1:" + port + "/");
+                Assert.True(Served.Run(() => log.Lines("Error near getting courses") > 0, 300));
+                Served.Run(() => false, 30);
+                Assert.Equal(1, log.Lines("Error near getting courses"));
+                Assert.False(File.Exists(SavedFile));
+            }
+            finally
+            {
+                api.Stop();
+                File.Delete(data);
+            }
+        }
+    }
+
+    // The timetable API that stops once it has answered the first request
+    class DownAfterTheYear : TimetableServer
+    {
+        public DownAfterTheYear(string file) : base(file)
+        {
+        }
+
+        protected override void Handle(HttpListenerContext ctx)
+        {
+            base.Handle(ctx);
+            Stop();
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the IoT platform's notification endpoint: Bayeux long polling at POST .../cep/notifications.
-// Each reply is "[\n" + messages joined by "," + "\n]", so a client can split it on "},{"
+// Each reply is "[" + messages joined by "," + "]", written compactly as a JSON serializer writes it
 // (no message holds an array of objects, so no "},{" inside one).
 using System;
 using System.Collections.Generic;
@@ -99,7 +99,7 @@ namespace Servers
         {
             try
             {
-                Answer(ctx, 200, "[\n" + string.Join(",", messages) + "\n]");
+                Answer(ctx, 200, "[" + string.Join(",", messages) + "]");
             }
             catch (Exception e)
             {
