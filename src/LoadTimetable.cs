@@ -99,6 +99,8 @@ public class LoadTimetable : MonoBehaviour
     {
         ruums.text = string.Empty;
         subjects.text = string.Empty;
+        noSubjects.text = string.Empty;
+        ThereIsSubjects = false;
 
         List<RoomData> today = timetable.getRoomsOfDay(myTime.DayOfWeek);
         foreach (RoomData room in today)
@@ -145,11 +147,11 @@ public class LoadTimetable : MonoBehaviour
         {
             if (name.Substring(0,maxLength)[name.Substring(0, maxLength).Length-1] == ' ')
             {
-                return name.Substring(0, maxLength).Substring(0, name.Substring(0, maxLength).Length - 2) + "..." + "\n";
+                return name.Substring(0, maxLength).Substring(0, name.Substring(0, maxLength).Length - 1) + "..." + "\n";
             }
             else if (name.Substring(0, maxLength)[name.Substring(0, maxLength).Length - 2] == ' ')
             {
-                return name.Substring(0, maxLength).Substring(0, name.Substring(0, maxLength).Length - 3) + "..." + "\n";
+                return name.Substring(0, maxLength).Substring(0, name.Substring(0, maxLength).Length - 2) + "..." + "\n";
             }
             else
             {
@@ -164,29 +166,33 @@ public class LoadTimetable : MonoBehaviour
 
     private string getCurrentClassStartTime()
     {
-        if (CompareTime_8_15 < CompareTime && CompareTime < CompareTime_10_15)
+        if (CompareTime_8_15 <= CompareTime && CompareTime < CompareTime_10_15)
         {
             return "08:15 UTC+2";
         }
-        else if (CompareTime_10_15 < CompareTime && CompareTime < CompareTime_12_15)
+        else if (CompareTime_10_15 <= CompareTime && CompareTime < CompareTime_12_15)
         {
             return "10:15 UTC+2";
         }
-        else if (CompareTime_12_15 < CompareTime && CompareTime < CompareTime_14_15)
+        else if (CompareTime_12_15 <= CompareTime && CompareTime < CompareTime_14_15)
         {
             return "12:15 UTC+2";
         }
-        else if (CompareTime_14_15 < CompareTime && CompareTime < CompareTime_16_15)
+        else if (CompareTime_14_15 <= CompareTime && CompareTime < CompareTime_16_15)
         {
             return "14:15 UTC+2";
         }
-        else if (CompareTime_16_15 < CompareTime && CompareTime < CompareTime_18_15)
+        else if (CompareTime_16_15 <= CompareTime && CompareTime < CompareTime_18_15)
         {
             return "16:15 UTC+2";
         }
-        else
+        else if (CompareTime_18_15 <= CompareTime && CompareTime < CompareTime_18_15.AddHours(2))
         {
             return "18:15 UTC+2";
+        }
+        else
+        {
+            return null; // no slot runs before 08:15 or from 20:15
         }
     }
 }

@@ -49,6 +49,7 @@ public class SunColor : MonoBehaviour
 
     void Update()
     {
+        TimeSpan before = time; //the time of day at the last frame, zero before the first one
         time = _timeManager.GetTime().TimeOfDay;
 
         if(time.Hours.ToString().Length == 1)
@@ -81,8 +82,8 @@ public class SunColor : MonoBehaviour
         CompareTimeNow = DateTime.ParseExact(hours + "*" + minutes + "*" + seconds, formatString, null);
 
 
-        //checks if compared time is at 9
-        if (CompareTime_9_00 == CompareTimeNow)
+        //checks if the clock has reached 9 since the last frame, which can skip that exact second
+        if (before != TimeSpan.Zero && before < CompareTime_9_00.TimeOfDay && CompareTime_9_00.TimeOfDay <= CompareTimeNow.TimeOfDay)
         {
             //makes sure that sun should not be shifting at the same time
             if(!sunToYellowHappening){
@@ -93,8 +94,8 @@ public class SunColor : MonoBehaviour
 			}
         }
 
-        //checks if compared time is at 6
-        if (CompareTime_18_00 == CompareTimeNow)
+        //checks if the clock has reached 6 since the last frame, which can skip that exact second
+        if (before != TimeSpan.Zero && before < CompareTime_18_00.TimeOfDay && CompareTime_18_00.TimeOfDay <= CompareTimeNow.TimeOfDay)
         {
             //makes sure that sun should not be shifting at the same time
             if (!sunToRedHappening)

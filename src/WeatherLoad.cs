@@ -371,6 +371,7 @@ public class WeatherLoad : MonoBehaviour
             progress += increment;
             yield return new WaitForSeconds(1);
         }
+        sun.intensity = end;
         yield return true;
     }
 

@@ -73,6 +73,27 @@ public class LightTests
         clock.SetTime("20*00*00");
         TestScene.Run(0.1f);
         AssertSunAt(sun, clock.GetTime());
+
+        // Noon of 6 May 2026 at 0°N 0°E: the declination is 16.6° north, the sun 73.4° high
+        double azimuth, altitude;
+        SunPosition.CalculateSunPosition(new DateTime(2026, 5, 6, 12, 0, 0, DateTimeKind.Utc), 0, 0, out azimuth, out altitude);
+        Assert.InRange(altitude * 180 / Math.PI, 73.2, 73.6);
+    }
+
+    [Fact]
+    public void TheSunTurnsYellowOnceTheClockReachesNineEvenWhenItSkipsThatSecond()
+    {
+        TestScene.Load();
+        TimeManager clock = Object.FindObjectOfType<TimeManager>();
+        Light sun = Object.FindObjectOfType<SunColor>().sun;
+        Color white = sun.color;
+
+        clock.SetTime("08*59*58");
+        TestScene.Run(1);
+        Assert.Equal(white, sun.color);
+        clock.SetTime("09*00*05");
+        TestScene.Run(10);
+        Assert.True(sun.color.b < white.b);
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text.Json;
 using System.Threading;
 using Servers;
@@ -33,14 +34,20 @@ public class TimetableTests
                 Lesson("1024", now, "Tarkvaratehnika ja projektitöö teine osa", "Software Engineering and Project Work II"), laterLesson);
             TestScene.Load();
             LoadTimetable board = Object.FindObjectOfType<LoadTimetable>();
-            // The timetable has no weekend days
-            if (DateTime.Now.DayOfWeek != DayOfWeek.Saturday && DateTime.Now.DayOfWeek != DayOfWeek.Sunday)
+            // The timetable has no weekend days, and no slot runs at night
+            if (DateTime.Now.DayOfWeek != DayOfWeek.Saturday && DateTime.Now.DayOfWeek != DayOfWeek.Sunday && now != null)
             {
                 TestScene.Run(1.5f);
                 Assert.Equal("1037\n1024\n", board.ruums.text);
                 Assert.Equal("Principles of Distributed Computing Syst...\nSoftware Engineering and Project Work II\n", board.subjects.text);
                 TestScene.Run(10);
                 Assert.Equal("Hajusarvutussüsteemide põhimõtted ja rak...\nTarkvaratehnika ja projektitöö teine osa\n", board.subjects.text);
+
+                // The lessons end: the no-lessons line comes back
+                FieldInfo lessons = typeof(LoadTimetable).GetField("timetable", BindingFlags.NonPublic | BindingFlags.Instance);
+                ((TimetableJson)lessons.GetValue(board)).getRoomsOfDay(DateTime.Now.DayOfWeek).Clear();
+                TestScene.Run(10);
+                Assert.Equal(("", "", "Hetkel Delta õppehoones ei toimu tunde"), (board.ruums.text, board.subjects.text, board.noSubjects.text));
             }
 
             WriteBoard(laterLesson);
@@ -58,8 +65,18 @@ public class TimetableTests
     }
 
     [Fact]
-    public void GetSubjectAtGivesOnlyTheSubjectOfTheSlotAskedFor()
+    public void TheSlotRunsFromItsStartForTwoHoursAndGetSubjectAtGivesOnlyTheSubjectOfTheSlotAskedFor()
     {
+        TestScene.Load();
+        LoadTimetable board = Object.FindObjectOfType<LoadTimetable>();
+        MethodInfo slot = typeof(LoadTimetable).GetMethod("getCurrentClassStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
+        foreach ((TimeSpan time, string running) in new[] { (new TimeSpan(7, 0, 0), null), (new TimeSpan(8, 15, 0), "08:15 UTC+2"),
+            (new TimeSpan(20, 14, 59), "18:15 UTC+2"), (new TimeSpan(20, 15, 0), null), (new TimeSpan(23, 0, 0), null) })
+        {
+            typeof(LoadTimetable).GetField("CompareTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(board, DateTime.Today.Add(time));
+            Assert.Equal(running, slot.Invoke(board, null));
+        }
+
         RoomData room = new RoomData("1037");
         room.subjects.Add(Lesson("1037", "08:15 UTC+2", "Programmeerimine", "Programming"));
         room.subjects.Add(Lesson("1037", "12:15 UTC+2", "Algoritmid", "Algorithms"));
@@ -182,18 +199,18 @@ public class TimetableTests
         }
     }
 
-    // The slot LoadTimetable takes as running (to the second): the one begun less than two hours ago, otherwise 18:15
+    // The slot LoadTimetable takes as running (to the second): the one begun less than two hours ago, if any
     static string Slot(DateTime time)
     {
         TimeSpan now = new TimeSpan(time.Hour, time.Minute, time.Second);
-        for (int hour = 8; hour < 18; hour += 2)
+        for (int hour = 8; hour <= 18; hour += 2)
         {
-            if (now > new TimeSpan(hour, 15, 0) && now < new TimeSpan(hour + 2, 15, 0))
+            if (now >= new TimeSpan(hour, 15, 0) && now < new TimeSpan(hour + 2, 15, 0))
             {
                 return hour.ToString("00") + ":15 UTC+2";
             }
         }
-        return "18:15 UTC+2";
+        return null;
     }
 
     static Subject Lesson(string room, string start, string et, string en)

@@ -39,7 +39,7 @@ namespace Rennomex
 			
 			double rightAscension = Math.Atan2 (Math.Cos (obliquity) * Math.Sin (elipticalLongitude), Math.Cos (elipticalLongitude));
 			
-			double declination = Math.Asin (Math.Sin (rightAscension) * Math.Sin (obliquity));
+			double declination = Math.Asin (Math.Sin (elipticalLongitude) * Math.Sin (obliquity));
 
 			
 			double hourAngle = CorrectAngle (siderealTimeAtGreenwitch * Deg2Rad) - rightAscension;

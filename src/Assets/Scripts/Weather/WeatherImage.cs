@@ -29,9 +29,8 @@ namespace Assets.Scripts.Weather
                 {
                     myTexture = DownloadHandlerTexture.GetContent(www);
 
+                    img.sprite = Sprite.Create(myTexture as Texture2D, new Rect(0f, 0f, 50, 50), new Vector2(5, 5), 100f);
                 }
-
-                img.sprite = Sprite.Create(myTexture as Texture2D, new Rect(0f, 0f, 50, 50), new Vector2(5, 5), 100f);
             }
 
 		}
