@@ -70,10 +70,11 @@ public class TimetableTests
         TestScene.Load();
         LoadTimetable board = Object.FindObjectOfType<LoadTimetable>();
         MethodInfo slot = typeof(LoadTimetable).GetMethod("getCurrentClassStartTime", BindingFlags.NonPublic | BindingFlags.Instance);
+        FieldInfo clock = typeof(LoadTimetable).GetField("CompareTime", BindingFlags.NonPublic | BindingFlags.Instance);
         foreach ((TimeSpan time, string running) in new[] { (new TimeSpan(7, 0, 0), null), (new TimeSpan(8, 15, 0), "08:15 UTC+2"),
             (new TimeSpan(20, 14, 59), "18:15 UTC+2"), (new TimeSpan(20, 15, 0), null), (new TimeSpan(23, 0, 0), null) })
         {
-            typeof(LoadTimetable).GetField("CompareTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(board, DateTime.Today.Add(time));
+            clock.SetValue(board, DateTime.Today.Add(time));
             Assert.Equal(running, slot.Invoke(board, null));
         }
 
