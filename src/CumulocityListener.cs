@@ -30,7 +30,7 @@ public class CumulocityListener : MonoBehaviour {
         StepZero();
     }
 
-    #region "grib"
+    #region "Messages"
     /// <summary>
     /// Filled from the handshake reply in StepOne and copied into every subscribe and connect
     /// message.
@@ -133,7 +133,7 @@ public class CumulocityListener : MonoBehaviour {
     }
 
     #endregion
-    #region "chgrattts"
+    #region "Sending"
 
     /// <summary>
     /// Utility for sending data to Cumulocity.
@@ -171,7 +171,7 @@ public class CumulocityListener : MonoBehaviour {
         return bytes;
     }
     #endregion
-    #region "chase"
+    #region "Receiving"
     /// <summary>
     /// Waits for the request to finish, reads returned information.
     /// It also moves on to the next step once it finished.

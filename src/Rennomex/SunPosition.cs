@@ -51,12 +51,12 @@ namespace Rennomex
 			double altitude = Math.Asin (Math.Sin (latitude * Deg2Rad) * Math.Sin (declination) + Math.Cos (latitude * Deg2Rad) * Math.Cos (declination) * Math.Cos (hourAngle));
 
 			
-			double aзimuth = - Math.Sin (hourAngle);
+			double a = - Math.Sin (hourAngle);
 			double b = Math.Tan (declination) * Math.Cos (latitude * Deg2Rad) - Math.Sin (latitude * Deg2Rad) * Math.Cos (hourAngle);
-			double azimuth = Math.Atan (aзimuth/ b);
+			double azimuth = Math.Atan (a/ b);
 			if (b < 0.0) {
 				azimuth += Math.PI;
-			} else if (aзimuth < 0.0) {
+			} else if (a < 0.0) {
 				azimuth += 2 * Math.PI;
 			}
 
