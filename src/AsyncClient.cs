@@ -196,9 +196,9 @@ public class AsyncClient : MonoBehaviour
 
     public void ProcessContent(string content)
     {
-        var N = JSON.Parse(content);
-        var category = N["name"].Value;
-        var message = N["state"].ToString();
+        var json = JSON.Parse(content);
+        var category = json["name"].Value;
+        var message = json["state"].ToString();
 
         lock (ExecuteOnMainThread)
         {

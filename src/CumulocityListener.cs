@@ -234,25 +234,25 @@ public class CumulocityListener : MonoBehaviour {
         // Keeps the text before the first },{ separator, gives it back the closing brace that the
         // separator took, then reads the result as PostManData. A reply that starts with no
         // notification, only the connect reply of a long poll that timed out, hands nothing on.
-        var dataLength = data.Split(new[] { "},{" }, StringSplitOptions.None);
+        var datasets = data.Split(new[] { "},{" }, StringSplitOptions.None);
 
-        string firstDataset = dataLength.Length > 1 ? dataLength[0] + "}" : dataLength[0];
+        string firstDataset = datasets.Length > 1 ? datasets[0] + "}" : datasets[0];
         PostManData dataset = JsonUtility.FromJson<PostManData>(firstDataset);
         if (dataset.channel.StartsWith("/meta/"))
         {
             return;
         }
 
-        string temp = dataset.data.room;
+        string room = dataset.data.room;
         // Int32.Parse throws on an empty or non-numeric count; the exception goes to the catch in
         // GiveItSomeTime.
-        int points = Int32.Parse(dataset.data.count);
+        int count = Int32.Parse(dataset.data.count);
 
         // send it to event script
         SpawnBasedOnData script = GameObject.FindGameObjectWithTag("Event").GetComponent<SpawnBasedOnData>();
         // Needs a GameObject tagged Event with a SpawnBasedOnData component; it receives the room
         // and the parsed count.
-        script.SetCumulocityDate(temp, points);
+        script.SetCumulocityData(room, count);
     }
     #endregion
 }

@@ -1,10 +1,10 @@
 /*
  * Debug shortcuts and inspector toggles for the simulation. While x is held, r starts a repeating
  * three-step room scenario, w fills every room to its free seat count and e empties every room.
- * Every change to room occupancy goes through SpawnBasedOnData.Refactor, called with a target
- * count and a room name. The from/within flags redraw navmesh paths every frame from RoomManager's
- * spawn points, room waypoints and stair waypoints. Start must run before any of this, because it
- * caches RoomManager.instance and the SpawnBasedOnData component.
+ * Every change to room occupancy goes through SpawnBasedOnData.SetActorsInRoom, called with a
+ * target count and a room name. The from/within flags redraw navmesh paths every frame from
+ * RoomManager's spawn points, room waypoints and stair waypoints. Start must run before any of
+ * this, because it caches RoomManager.instance and the SpawnBasedOnData component.
  */
 using System;
 using UnityEngine;
@@ -204,9 +204,9 @@ public class Debugger : MonoBehaviour
 
     public void setActorsInRoom()
     {
-        // Sets roomName to amountToSetForRoom actors through the same Refactor call that the
-        // scenario uses.
-        sb.Refactor(amountToSetForRoom, roomName);
+        // Sets roomName to amountToSetForRoom actors through the same SetActorsInRoom call that
+        // the scenario uses.
+        sb.SetActorsInRoom(amountToSetForRoom, roomName);
     }
 
     public void warpAgentsToTheirNextDestination()
@@ -229,12 +229,12 @@ public class Debugger : MonoBehaviour
     public void startASmallScenario()
     {
         Debug.Log("small scenario started");
-        // Refactor sets absolute counts, not increments: room 1037 goes to 150 here and to 100 in
-        // the next step.
-        sb.Refactor(150, "1037");
-        sb.Refactor(20, "1004");
-        sb.Refactor(20, "2030");
-        sb.Refactor(25, "1006");
+        // SetActorsInRoom sets absolute counts, not increments: room 1037 goes to 150 here and to
+        // 100 in the next step.
+        sb.SetActorsInRoom(150, "1037");
+        sb.SetActorsInRoom(20, "1004");
+        sb.SetActorsInRoom(20, "2030");
+        sb.SetActorsInRoom(25, "1006");
 
         // Invoke takes the method name as a string, so renaming continueSmallScenarioA breaks the
         // chain silently instead of failing to compile.
@@ -244,11 +244,11 @@ public class Debugger : MonoBehaviour
     private void continueSmallScenarioA()
     {
         Debug.Log("small scenario part 2 started");
-        sb.Refactor(100, "1037");
-        sb.Refactor(20, "2029");
-        sb.Refactor(20, "1024");
-        sb.Refactor(20, "1021");
-        sb.Refactor(20, "1019");
+        sb.SetActorsInRoom(100, "1037");
+        sb.SetActorsInRoom(20, "2029");
+        sb.SetActorsInRoom(20, "1024");
+        sb.SetActorsInRoom(20, "1021");
+        sb.SetActorsInRoom(20, "1019");
 
         Invoke("continueSmallScenarioB", timeBetweenCalls);
     }
@@ -257,14 +257,14 @@ public class Debugger : MonoBehaviour
     {
         // Sets every room touched by the first two steps back to zero, so each cycle starts from
         // empty rooms.
-        sb.Refactor(0, "1037");
-        sb.Refactor(0, "2029");
-        sb.Refactor(0, "1024");
-        sb.Refactor(0, "1021");
-        sb.Refactor(0, "1019");
-        sb.Refactor(0, "1004");
-        sb.Refactor(0, "2030");
-        sb.Refactor(0, "1006");
+        sb.SetActorsInRoom(0, "1037");
+        sb.SetActorsInRoom(0, "2029");
+        sb.SetActorsInRoom(0, "1024");
+        sb.SetActorsInRoom(0, "1021");
+        sb.SetActorsInRoom(0, "1019");
+        sb.SetActorsInRoom(0, "1004");
+        sb.SetActorsInRoom(0, "2030");
+        sb.SetActorsInRoom(0, "1006");
 
         if (loopTestScenario)
         {
@@ -282,11 +282,11 @@ public class Debugger : MonoBehaviour
         {
             // Uses the free seat count at the moment of the call. For example, a room with 30 free
             // seats is set to 30 actors.
-            sb.Refactor(r.freeSeats.Count, r.name);
+            sb.SetActorsInRoom(r.freeSeats.Count, r.name);
         }
         foreach (Room r in rm.secondFloorRooms)
         {
-            sb.Refactor(r.freeSeats.Count, r.name);
+            sb.SetActorsInRoom(r.freeSeats.Count, r.name);
         }
     }
    
@@ -294,11 +294,11 @@ public class Debugger : MonoBehaviour
     {
         foreach (Room r in rm.firstFloorRooms)
         {
-            sb.Refactor(0, r.name);
+            sb.SetActorsInRoom(0, r.name);
         }
         foreach (Room r in rm.secondFloorRooms)
         {
-            sb.Refactor(0, r.name);
+            sb.SetActorsInRoom(0, r.name);
         }
     }
 

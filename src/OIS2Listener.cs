@@ -257,12 +257,12 @@ public class OIS2Listener : MonoBehaviour
         {
             foreach (CourseData course in tt.course_events)
             {
-                foreach (CourseEvents events in course.events)
+                foreach (CourseEvents courseEvent in course.events)
                 {
                     // Substring match on the event address; events with no address are skipped.
-                    if (events.location.address != null && events.location.address.Contains(address))
+                    if (courseEvent.location.address != null && courseEvent.location.address.Contains(address))
                     {
-                        addEventToList(events, course);
+                        addEventToList(courseEvent, course);
                     }
                 }
             }

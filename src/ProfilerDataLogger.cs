@@ -10,7 +10,7 @@ using UnityEngine.Profiling;
 
 public class ProfilerDataLogger : MonoBehaviour
 {
-    private int frameCount;
+    private int fileNumber;
 
     // Update is called once per frame
     void Update()
@@ -22,7 +22,7 @@ public class ProfilerDataLogger : MonoBehaviour
                 // Stops the previous logging loop so that only one coroutine sets
                 // Profiler.logFile.
                 StopAllCoroutines();
-                frameCount = 0;
+                fileNumber = 0;
                 StartCoroutine(DataLogger());
             }
         }
@@ -33,7 +33,7 @@ public class ProfilerDataLogger : MonoBehaviour
     {
         while (true)
         {
-            var filepath = "Assets/Data/Profiler" + frameCount + ".log";
+            var filepath = "Assets/Data/Profiler" + fileNumber + ".log";
             Profiler.logFile = filepath;
             Profiler.enableBinaryLog = true;
             Profiler.enabled = true;
@@ -44,7 +44,7 @@ public class ProfilerDataLogger : MonoBehaviour
                 // chunk.
                 if (!Profiler.enabled) Profiler.enabled = true;
             }
-            frameCount++;
+            fileNumber++;
         }
 
     }

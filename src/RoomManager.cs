@@ -100,16 +100,16 @@ public class RoomManager : MonoBehaviour
 
     public void CacheAllPossiblePaths()
     {
-        List<Room> FFR = firstFloorRooms.ToList();
-        List<StairWaypoint> SW = stairWaypoints.ToList();
+        List<Room> firstFloorRoomList = firstFloorRooms.ToList();
+        List<StairWaypoint> stairWaypointList = stairWaypoints.ToList();
         foreach (Spawnpoint spawnp in spawnPoints)
         {
             spawnp.addAsOutGoingPath(spawnp.door, true);
             if (!spawnp.door.pathsCached)
             {
                 spawnp.door.addAsOutGoingPaths(firstFloorDespawns, true);
-                spawnp.door.addAsOutGoingPaths(FFR, true);
-                spawnp.door.addAsOutGoingPaths(SW, true);
+                spawnp.door.addAsOutGoingPaths(firstFloorRoomList, true);
+                spawnp.door.addAsOutGoingPaths(stairWaypointList, true);
                 spawnp.door.addAsOutGoingPath(northernEntranceWP, true);
                 spawnp.door.addAsOutGoingPath(southernEntranceWP, true);
 
@@ -120,7 +120,7 @@ public class RoomManager : MonoBehaviour
         foreach (Room r in firstFloorRooms)
         {
             r.addAsOutGoingPaths(firstFloorDespawns);
-            r.addAsOutGoingPaths(SW);
+            r.addAsOutGoingPaths(stairWaypointList);
             r.addSeatsAsOutGoingPaths();
             r.addWaypointsBetweenRoomAndDoor();
 
@@ -136,7 +136,7 @@ public class RoomManager : MonoBehaviour
         foreach (Room r in secondFloorRooms)
         {
             r.addAsOutGoingPaths(secondFloorDespawns);
-            r.addAsOutGoingPaths(SW);
+            r.addAsOutGoingPaths(stairWaypointList);
             r.addSeatsAsOutGoingPaths();
             r.addWaypointsBetweenRoomAndDoor();
 

@@ -13,8 +13,8 @@ using UnityEngine;
 
 public class ScheduleChecking : MonoBehaviour
 {
-    SubjectType RST;
-    private Dictionary<String, List<String>> roomToDate;
+    SubjectType timetableReader;
+    private Dictionary<String, List<String>> roomToTimes;
     public Actor educator;
     public String file;
     private List<Destination> whereToSpawn;
@@ -22,11 +22,11 @@ public class ScheduleChecking : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        RST = new SubjectType(); 
+        timetableReader = new SubjectType(); 
         // The map is built once, for the weekday at Start, from Assets/data/timetable.json (forward
         // slashes work here and under Windows). If the file is missing the map is empty, and nothing
         // ever spawns.
-        roomToDate = RST.FileReader(Application.dataPath + "/data/timetable.json");
+        roomToTimes = timetableReader.FileReader(Application.dataPath + "/data/timetable.json");
         initSpawns();
         StartCoroutine("CheckEveryMinute");
     }
@@ -49,7 +49,7 @@ public class ScheduleChecking : MonoBehaviour
         while (true)
         {
 
-            foreach (KeyValuePair<String, List<String>> vals in roomToDate)
+            foreach (KeyValuePair<String, List<String>> vals in roomToTimes)
             {
                 foreach (String value in vals.Value)
                 {
@@ -142,9 +142,9 @@ public class SubjectType
     //returns dictionary of room name -> list of subjects of that room
     public Dictionary<String, List<String>> RoomToTimeReturner(String file)
     {
-        TimetableJson Timetable = JsonUtility.FromJson<TimetableJson>(file);
+        TimetableJson timetable = JsonUtility.FromJson<TimetableJson>(file);
         // The weekday comes from DateTime.Now at the moment of reading.
-        List<RoomData> ListOfRooms = Timetable.getRoomsOfDay(DateTime.Now.DayOfWeek);
+        List<RoomData> ListOfRooms = timetable.getRoomsOfDay(DateTime.Now.DayOfWeek);
         
         if (ListOfRooms.Count == 0)
         {

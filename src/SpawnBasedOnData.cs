@@ -50,12 +50,12 @@ public class SpawnBasedOnData : MonoBehaviour
 	{
 		while (true)
 		{
-			Sort();
+			UpdateRooms();
 			yield return new WaitForSeconds(updateTime);
 		}
     }
 
-	public void SetCumulocityDate(String data, int amount)
+	public void SetCumulocityData(String data, int amount)
 	{
 		if (memory.ContainsKey(data))
 			memory[data] = amount;
@@ -64,12 +64,12 @@ public class SpawnBasedOnData : MonoBehaviour
 	}
 
 
-	private void Sort()
+	private void UpdateRooms()
 	{
 		// If data changed
 		foreach (var pair in memory)
 		{
-			Refactor(pair.Value,pair.Key);
+			SetActorsInRoom(pair.Value,pair.Key);
 		}
 
 		memory = new Dictionary<string, int>();
@@ -81,7 +81,7 @@ public class SpawnBasedOnData : MonoBehaviour
 
 
 	// This method saves the students
-	public void Refactor(int amount, String nameOfRoom)
+	public void SetActorsInRoom(int amount, String nameOfRoom)
 	{
 		Calculations(amount,GameObject.Find(nameOfRoom).GetComponent<Room>());
 	}

@@ -121,7 +121,7 @@ public class CrowdTests
         TestScene.Load();
         Room from = TestScene.Room("1004"), to = TestScene.Room("1006");
         SpawnBasedOnData spawner = Object.FindObjectOfType<SpawnBasedOnData>();
-        spawner.SetCumulocityDate("1004", 10);
+        spawner.SetCumulocityData("1004", 10);
         Assert.True(TestScene.RunUntil(() => Sitting(from).Count == 10, 60));
         List<Actor> before = Sitting(from);
 
@@ -129,7 +129,7 @@ public class CrowdTests
         debugger.roomName = "1004";
         debugger.amountToSetForRoom = 2;
         debugger.setActorsInRoom();
-        spawner.SetCumulocityDate("1006", 5);
+        spawner.SetCumulocityData("1006", 5);
         Assert.True(TestScene.RunUntil(() => Sitting(to).Count == 5 && Sitting(from).Count == 2 && before.Count(a => ActorPool.instance.actors.Contains(a)) == 3, 60));
         Assert.Subset(before.ToHashSet(), Sitting(to).ToHashSet());
         Assert.Equal((2, 5), (from.actorsInRoom(), to.actorsInRoom()));
