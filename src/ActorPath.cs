@@ -82,7 +82,7 @@ public class ActorPath
 
     private NavMeshPath calculateNewPath() {
         currentPath = new NavMeshPath();
-        NavMesh.CalculatePath(lastLocation.getPos(), movingTowards.getPos(), -1, currentPath);
+        NavMesh.CalculatePath(lastLocation.getPos(), movingTowards.getPos(), NavMesh.AllAreas, currentPath);
         lastLocation.addNewPath(movingTowards, currentPath);
 
         return currentPath;

@@ -136,7 +136,7 @@ public class AsyncClient : MonoBehaviour
         {
             StateObject obj = new StateObject();
             obj.workSocket = client;
-            IAsyncResult result = client.BeginReceive(obj.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), obj);
+            client.BeginReceive(obj.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), obj);
         }
         catch (Exception ex)
         {
@@ -174,12 +174,12 @@ public class AsyncClient : MonoBehaviour
                         //Do something with the data object here and use the MainThread to execute the contents.
                         ProcessContent(content);
                     }
-                    client.BeginReceive(stateObject.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), stateObject);
+                    client.BeginReceive(stateObject.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), stateObject);
 
                 }
                 else
                 {
-                    client.BeginReceive(stateObject.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(ReceiveCallback), stateObject);
+                    client.BeginReceive(stateObject.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), stateObject);
                 }
             }
             else

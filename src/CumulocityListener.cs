@@ -167,8 +167,7 @@ public class CumulocityListener : MonoBehaviour {
     // Encodes the request body as UTF-8
     protected static byte[] GetBytes(string str)
     {
-        byte[] bytes = Encoding.UTF8.GetBytes(str);
-        return bytes;
+        return Encoding.UTF8.GetBytes(str);
     }
     #endregion
     #region "Receiving"

@@ -35,23 +35,16 @@ public class LoadTimetable : MonoBehaviour
 
     void Start()
     {
-        string one = "08*15*00";
-        string two = "10*15*00";
-        string third = "12*15*00";
-        string four = "14*15*00";
-        string five = "16*15*00";
-        string six = "18*15*00";
-
         path = Application.streamingAssetsPath + "/" + "timetable_new.json";
         jsonstring = File.ReadAllText(path);
         timetable = JsonUtility.FromJson<TimetableJson>(jsonstring); // Json to object
 
-        CompareTime_8_15 = DateTime.ParseExact(one, formatString, null);
-        CompareTime_10_15 = DateTime.ParseExact(two, formatString, null);
-        CompareTime_12_15 = DateTime.ParseExact(third, formatString, null);
-        CompareTime_14_15 = DateTime.ParseExact(four, formatString, null);
-        CompareTime_16_15 = DateTime.ParseExact(five, formatString, null);
-        CompareTime_18_15 = DateTime.ParseExact(six, formatString, null);
+        CompareTime_8_15 = DateTime.ParseExact("08*15*00", formatString, null);
+        CompareTime_10_15 = DateTime.ParseExact("10*15*00", formatString, null);
+        CompareTime_12_15 = DateTime.ParseExact("12*15*00", formatString, null);
+        CompareTime_14_15 = DateTime.ParseExact("14*15*00", formatString, null);
+        CompareTime_16_15 = DateTime.ParseExact("16*15*00", formatString, null);
+        CompareTime_18_15 = DateTime.ParseExact("18*15*00", formatString, null);
 
         InvokeRepeating("updateTimetable", 1, 10);
     }

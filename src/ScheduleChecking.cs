@@ -125,7 +125,6 @@ public class SubjectType
         for (int i = 0; i < ListOfRooms.Count; i++)
         {
             List<String> times = new List<string>();
-            RoomData room = ListOfRooms[i];
             List<Subject> subjects = ListOfRooms[i].subjects;
             for (int j = 0; j < subjects.Count; j++)
             {

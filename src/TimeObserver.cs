@@ -30,7 +30,7 @@ public class TimeObserver : IObserver
         if (timeId != _timeId)
         {
             var time = json["time"].Value;
-            Debug.LogFormat ("New time detected (o:{0} vs n:{1}), setting new time to {2}", (object) _timeId, (object) timeId, (object) time);
+            Debug.LogFormat ("New time detected (o:{0} vs n:{1}), setting new time to {2}", _timeId, timeId, time);
             _parent.SetTime(time);
             _timeId = timeId;
         }

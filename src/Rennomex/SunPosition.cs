@@ -20,12 +20,12 @@ namespace Rennomex
 			
 			double sideralTimeHours = 6.6974 + 2400.0513 * julianCenturies;
 			
-			double sideralTimeUT = sideralTimeHours + (366.2422 / 365.2422) * (double)dateTime.TimeOfDay.TotalHours;
+			double sideralTimeUT = sideralTimeHours + (366.2422 / 365.2422) * dateTime.TimeOfDay.TotalHours;
 			
 			double siderealTimeAtGreenwitch = sideralTimeUT * 15 + longitude;
 
 			
-			n = n + (double)dateTime.TimeOfDay.TotalHours / 24.0;
+			n = n + dateTime.TimeOfDay.TotalHours / 24.0;
 			julianCenturies = n / 36525.0;
 
 			
